@@ -57,6 +57,19 @@ namespace Elderix.Communicator.API
         Unknown
     }
 
+    /// <summary>
+    /// Represents the phone state of a user.
+    /// </summary>
+    public enum TelephonyState
+    {
+        [EnumMember]
+        Idle,
+        [EnumMember]
+        OnThePhone,
+        [EnumMember]
+        Unknown
+    }
+
     #endregion
 
     #region Call Manager Enums

@@ -39,6 +39,15 @@ namespace CYRITO
             set { isStarted = value; }
         }
 
+        private static string msgFromGateway = "";
+        public string MsgFromGateway
+        {
+            get { return msgFromGateway; }
+            set { msgFromGateway = value; }
+        }
+
+        private static IpcClientChannel clientChannel;
+
         public static void CreateServer()
         {
             try
@@ -70,11 +79,40 @@ namespace CYRITO
 
         }
             
-        public static void CreateClient()
+        /// <summary>
+        /// Registers the client side once, then asks the server: a proxy call reaches it only while
+        /// a server process has the channel open.
+        /// </summary>
+        public static bool CreateClient()
         {
             string str = string.Format("ipc://{0}/{1}", VELTELOR_DND_CHANNEL, VELTELOR_DND_R_NAME);
-            ChannelServices.RegisterChannel(new IpcClientChannel(), false);
-            RemotingConfiguration.RegisterWellKnownClientType(typeof(RemoteObject), str);
+            if (clientChannel == null)
+            {
+                clientChannel = new IpcClientChannel();
+                ChannelServices.RegisterChannel(clientChannel, false);
+            }
+            if (RemotingConfiguration.IsWellKnownClientType(typeof(RemoteObject)) == null)
+            {
+                RemotingConfiguration.RegisterWellKnownClientType(typeof(RemoteObject), str);
+            }
+            try
+            {
+                return ((RemoteObject)Activator.GetObject(typeof(RemoteObject), str)).IsStarted;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                return false;
+            }
+        }
+
+        public static void CloseClient()
+        {
+            if (clientChannel != null)
+            {
+                ChannelServices.UnregisterChannel(clientChannel);
+                clientChannel = null;
+            }
         }
     }
    
