@@ -24,7 +24,7 @@ namespace DrasaVo
             {
                 // Broadcast so the running copy can bring its window forward; PostMessage does not
                 // wait for a reply.
-                WindowMethods.PostMessage((IntPtr)NativeMethods.HWND_BROADCAST, NativeMethods.WM_SHOWME, IntPtr.Zero, IntPtr.Zero);
+                WindowMethods.PostMessage((IntPtr)WindowMethods.HWND_BROADCAST, WindowMethods.WM_SHOWME, IntPtr.Zero, IntPtr.Zero);
                 Shutdown();
                 return;
             }

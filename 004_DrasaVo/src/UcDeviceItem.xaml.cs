@@ -1,4 +1,3 @@
-using DND_Lib.Device;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

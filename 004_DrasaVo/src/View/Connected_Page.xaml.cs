@@ -1,4 +1,3 @@
-using DrasaVo.Manager;
 using DrasaVo.Models;
 using Newtonsoft.Json.Linq;
 using System;

@@ -34,47 +34,47 @@ namespace DrasaVo.View
         /// </summary>
         private void btnNornalFree_Click(object sender, RoutedEventArgs e)
         {
-
+            MainWindow.mainwindow.DNDCommand("FreeOn");
         }
 
         private void btnIncommingCall_Click(object sender, RoutedEventArgs e)
         {
-
+            MainWindow.mainwindow.DNDCommand("IncommingCallOn");
         }
 
         private void btnOffHook_Click(object sender, RoutedEventArgs e)
         {
-
+            MainWindow.mainwindow.DNDCommand("OffHookOn");
         }
 
         private void btnOnHook_Click(object sender, RoutedEventArgs e)
         {
-
+            MainWindow.mainwindow.DNDCommand("OnHookOn");
         }
 
         private void btnCancelCall_Click(object sender, RoutedEventArgs e)
         {
-           
+            MainWindow.mainwindow.DNDCommand("CancelCallOn");
         }
 
         private void btnBusy_Click(object sender, RoutedEventArgs e)
         {
-           
+            MainWindow.mainwindow.DNDCommand("BusyOn");
         }
 
         private void btnTeamsOn_Click(object sender, RoutedEventArgs e)
         {
-           
+            MainWindow.mainwindow.DNDCommand("TeamsOnOn");
         }
 
         private void btnMissedCall_Click(object sender, RoutedEventArgs e)
         {
-            
+            MainWindow.mainwindow.DNDCommand("MissedCallOn");
         }
 
         private void btnMissedEmail_Click(object sender, RoutedEventArgs e)
         {
-            
+            MainWindow.mainwindow.DNDCommand("MissedEmailOn");
         }
 
         private void btnCallReset_Click(object sender, RoutedEventArgs e)
@@ -84,17 +84,17 @@ namespace DrasaVo.View
 
         private void btnGreenLedOn_Click(object sender, RoutedEventArgs e)
         {
-            
+            MainWindow.mainwindow.DNDCommand("GreenLedOn");
         }
 
         private void btnRedLedOn_Click(object sender, RoutedEventArgs e)
         {
-           
+            MainWindow.mainwindow.DNDCommand("RedLedOn");
         }
 
         private void btnPurpleLedOn_Click(object sender, RoutedEventArgs e)
         {
-           
+            MainWindow.mainwindow.DNDCommand("PurpleLedOn");
         }
 
         private void btnSingleModeCancel_Click(object sender, RoutedEventArgs e)
@@ -104,7 +104,7 @@ namespace DrasaVo.View
 
         private void btnLedOff_Click(object sender, RoutedEventArgs e)
         {
-            
+            MainWindow.mainwindow.DNDCommand("LedOff");
         }
 
         private void btnBuzzerVolume2_Click(object sender, RoutedEventArgs e)
@@ -129,27 +129,27 @@ namespace DrasaVo.View
 
         private void btnStartPairing_Click(object sender, RoutedEventArgs e)
         {
-            
+            MainWindow.mainwindow.DNDCommand("Pairing_Start");
         }
 
         private void btnCancelPairing_Click(object sender, RoutedEventArgs e)
         {
-          
+            MainWindow.mainwindow.DNDCommand("Pairing_Cancel");
         }
 
         private void btnLedBrightnessLow_Click(object sender, RoutedEventArgs e)
         {
-            
+            MainWindow.mainwindow.DNDCommand("Bright_Low");
         }
 
         private void btnLedBrightnessMid_Click(object sender, RoutedEventArgs e)
         {
-           
+            MainWindow.mainwindow.DNDCommand("Bright_Middle");
         }
 
         private void btnLedBrightnessHigh_Click(object sender, RoutedEventArgs e)
         {
-           
+            MainWindow.mainwindow.DNDCommand("Bright_High");
         }
     }
 }
