@@ -16,6 +16,8 @@ using System.Security.AccessControl;
 using System.Security;
 
 using DND_Lib;
+using CYRITO;
+using DrasaVo.Common;
 using LorvaTec.Common;
 using System.Net.NetworkInformation;
 
@@ -194,6 +196,8 @@ namespace LorvaTec
             // Reading Handle here creates the window handle, so WM_DEVICECHANGE can reach WndProc
             // before the form is ever shown.
             UsbNotification.RegisterUsbDeviceNotification(this.Handle, "4d1e55b2-f16f-11cf-88cb-001111000030");
+            SystemEvents.DisplaySettingsChanged += OnDisplaySettingsChanged;
+            NetworkChange.NetworkAvailabilityChanged += OnNetworkAvailabilityChanged;
 
         }
 
@@ -568,7 +572,7 @@ namespace LorvaTec
             if (mCurrentMode == MODE_MSTEAMS)
             {
                 string primary = displayHelper.GetMainScreenResolution().Item1.ToString() + "x" + displayHelper.GetMainScreenResolution().Item2.ToString();
-                string msTeamsVersion = msTeamsService.GetMsTeamsVersion();
+                string msTeamsVersion = msTeamsService?.GetMsTeamsVersion();
                 textBox1.Text = $"VELTELOR Dongle v{version}\r\n" +
                                $"Current Mode: {mCurrentMode}\r\n" +
                                $"Current DND Type: {type}\r\n" +
@@ -805,9 +809,9 @@ namespace LorvaTec
             }
             else if (msTeamsService.gCallState == (int)CallState.Active)
             {
-                // Unlike DLL_PresenceEvent, InAMeeting is not in this list, so it ends the Active
-                // state here.
-                if ((!Activity.Equals("on-the-phone")) && (!Activity.Equals("InACall")))
+                // As in DLL_PresenceEvent, any string other than on-the-phone, InACall and
+                // InAMeeting ends the Active state.
+                if ((!Activity.Equals("on-the-phone")) && (!Activity.Equals("InACall")) && (!Activity.Equals("InAMeeting")))
                 {
                     msTeamsService.gCallState = (int)CallState.Idle;
 
@@ -1461,6 +1465,8 @@ namespace LorvaTec
 
             // USB    
             UsbNotification.UnregisterUsbDeviceNotification();
+            SystemEvents.DisplaySettingsChanged -= OnDisplaySettingsChanged;
+            NetworkChange.NetworkAvailabilityChanged -= OnNetworkAvailabilityChanged;
 
             // DND   
             if (mCurrentDnd != null)

@@ -189,10 +189,10 @@ namespace LorvaTec
                 if (_incomingCallWindowCount > 1)
                 {
                     _incomingCallWindowCount = 0;
-                    // Drops the most recently added hook-off handle, if the list holds any.
-                    if (_hookOffWindows.Count > 0)
+                    // Drops the most recently added incoming call handle, if the list holds any.
+                    if (_incomingCallWindows.Count > 0)
                     {
-                        _hookOffWindows.RemoveAt(_hookOffWindows.Count - 1);
+                        _incomingCallWindows.RemoveAt(_incomingCallWindows.Count - 1);
                         WriteLog($"Incoming call window removed from list");
                     }
                     CallState = CallState.Ended;
@@ -318,8 +318,8 @@ namespace LorvaTec
                 }
 
                 var windowRect = WindowHandleHelper.GetWindowRectEx(windowHandle);
-                var windowHeight = windowRect.Item3;
-                var windowWidth = windowRect.Item4;
+                var windowHeight = windowRect.Item4;
+                var windowWidth = windowRect.Item3;
 
                 WriteLog($"Window Rect {windowRect.Item1} {windowRect.Item2} width {windowRect.Item3} height {windowRect.Item4}");
 
@@ -331,6 +331,7 @@ namespace LorvaTec
                 }
 
                 Bitmap theScreeshot = WindowHandleHelper.ScreenCaptureBitmap(windowRect);
+                OnScreenCapture(theScreeshot);
 
                 int foundResult = FindWindowByCV(theScreeshot);
 
