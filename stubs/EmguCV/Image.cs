@@ -34,13 +34,13 @@ namespace Emgu.CV
             Data = data;
         }
 
-        private double[,,] ToDouble()
+        /// <summary>The values row by row, the channels of a pixel side by side.</summary>
+        private double[] Flatten()
         {
-            double[,,] values = new double[Data.GetLength(0), Data.GetLength(1), Data.GetLength(2)];
-            for (int y = 0; y < values.GetLength(0); y++)
-                for (int x = 0; x < values.GetLength(1); x++)
-                    for (int c = 0; c < values.GetLength(2); c++)
-                        values[y, x, c] = Convert.ToDouble(Data[y, x, c]);
+            double[] values = new double[Data.Length];
+            int i = 0;
+            foreach (TDepth value in Data)
+                values[i++] = Convert.ToDouble(value);
             return values;
         }
 
@@ -51,48 +51,59 @@ namespace Emgu.CV
         /// </summary>
         public Image<Gray, float> MatchTemplate(Image<TColor, TDepth> template, TemplateMatchingType method)
         {
-            double[,,] image = ToDouble(), t = template.ToDouble();
-            int th = t.GetLength(0), tw = t.GetLength(1), channels = t.GetLength(2);
-            int rows = image.GetLength(0) - th + 1, cols = image.GetLength(1) - tw + 1, n = th * tw;
-            if (rows < 1 || cols < 1 || channels != image.GetLength(2))
+            int ih = Data.GetLength(0), iw = Data.GetLength(1), channels = Data.GetLength(2);
+            int th = template.Data.GetLength(0), tw = template.Data.GetLength(1), n = th * tw;
+            int rows = ih - th + 1, cols = iw - tw + 1, rowLength = iw * channels, tRowLength = tw * channels;
+            if (rows < 1 || cols < 1 || channels != template.Data.GetLength(2))
                 throw new ArgumentException("The template must fit inside the image, with as many channels.");
+            double[] image = Flatten(), t = template.Flatten();
 
             double[] tMean = new double[channels];
-            for (int y = 0; y < th; y++)
-                for (int x = 0; x < tw; x++)
-                    for (int c = 0; c < channels; c++)
-                        tMean[c] += t[y, x, c] / n;
+            for (int i = 0; i < t.Length; i++)
+                tMean[i % channels] += t[i] / n;
             double tNorm = 0;
-            for (int y = 0; y < th; y++)
-                for (int x = 0; x < tw; x++)
+            for (int i = 0; i < t.Length; i++)
+            {
+                t[i] -= tMean[i % channels];
+                tNorm += t[i] * t[i];
+            }
+
+            // Integral images give each patch's channel sums and its sum of squares at once.
+            double[,] squares = new double[ih + 1, iw + 1];
+            double[,,] sums = new double[channels, ih + 1, iw + 1];
+            for (int y = 0; y < ih; y++)
+                for (int x = 0; x < iw; x++)
+                {
+                    double square = 0;
                     for (int c = 0; c < channels; c++)
                     {
-                        t[y, x, c] -= tMean[c];
-                        tNorm += t[y, x, c] * t[y, x, c];
+                        double v = image[y * rowLength + x * channels + c];
+                        square += v * v;
+                        sums[c, y + 1, x + 1] = v + sums[c, y, x + 1] + sums[c, y + 1, x] - sums[c, y, x];
                     }
+                    squares[y + 1, x + 1] = square + squares[y, x + 1] + squares[y + 1, x] - squares[y, x];
+                }
 
             float[,,] scores = new float[rows, cols, 1];
-            double[] sum = new double[channels];
             for (int r = 0; r < rows; r++)
                 for (int q = 0; q < cols; q++)
                 {
                     // With the template's mean removed, the patch mean drops out of the cross term.
-                    double cross = 0, squares = 0;
-                    Array.Clear(sum, 0, channels);
+                    double cross = 0;
                     for (int y = 0; y < th; y++)
-                        for (int x = 0; x < tw; x++)
-                            for (int c = 0; c < channels; c++)
-                            {
-                                double v = image[r + y, q + x, c];
-                                cross += t[y, x, c] * v;
-                                sum[c] += v;
-                                squares += v * v;
-                            }
-                    double patchNorm = squares;
+                    {
+                        int at = (r + y) * rowLength + q * channels, tAt = y * tRowLength;
+                        for (int k = 0; k < tRowLength; k++)
+                            cross += t[tAt + k] * image[at + k];
+                    }
+                    double patchNorm = squares[r + th, q + tw] - squares[r, q + tw] - squares[r + th, q] + squares[r, q];
                     for (int c = 0; c < channels; c++)
-                        patchNorm -= sum[c] * sum[c] / n;
+                    {
+                        double sum = sums[c, r + th, q + tw] - sums[c, r, q + tw] - sums[c, r + th, q] + sums[c, r, q];
+                        patchNorm -= sum * sum / n;
+                    }
                     double denominator = Math.Sqrt(Math.Max(patchNorm, 0) * tNorm);
-                    scores[r, q, 0] = denominator < 1e-9 ? 0f : (float)(cross / denominator);
+                    scores[r, q, 0] = denominator < 1e-6 ? 0f : (float)(cross / denominator);
                 }
             return new Image<Gray, float>(scores);
         }

@@ -31,9 +31,15 @@ namespace LorvaTec.Tests
             DndRegisterMgr.AddRegistryKey("DndMode", mode);
             DndRegisterMgr.AddRegistryKey("DefaultColor", defaultColor);
             DndRegisterMgr.AddRegistryKey("DndNeedSetCheck", "0");
+            PointGraphAt(graphUrl);
+        }
+
+        /// <summary>Sets the app's Graph and sign-in addresses to a server on this machine.</summary>
+        public static void PointGraphAt(string server)
+        {
             Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(FormMain).Assembly.Location);
-            config.AppSettings.Settings["GraphUrl"].Value = graphUrl;
-            config.AppSettings.Settings["LoginUrl"].Value = graphUrl;
+            config.AppSettings.Settings["GraphUrl"].Value = server + "/v1.0";
+            config.AppSettings.Settings["LoginUrl"].Value = server + "/login";
             config.Save();
         }
 

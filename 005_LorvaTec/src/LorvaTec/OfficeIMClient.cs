@@ -71,7 +71,10 @@ namespace LorvaTec
             {
                 if (client == null)
                 {
-                    IUCOfficeIntegration officeIntegration = (IUCOfficeIntegration)Interaction.CreateObject(OfficeIntegrationProgId);
+                    // IUCOfficeIntegration is called late bound: its IDispatch on Windows; where no
+                    // COM runs, CreateObject finds a class by its ProgId instead, and only a late
+                    // call reaches that.
+                    dynamic officeIntegration = Interaction.CreateObject(OfficeIntegrationProgId);
                     client = officeIntegration.GetInterface(OfficeIntegrationVersion, OIInterface.oiInterfaceILyncClient);
                 }
                 dynamic lyncClient = client;
