@@ -110,6 +110,11 @@ namespace LorvaTec.Tests
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             new Thread(() => System.Reflection.Assembly.Load("GraphServer").EntryPoint.Invoke(null, new object[] { new[] { port.ToString() } })) { IsBackground = true }.Start();
+            Assert.True(DndApp.Until(() =>
+            {
+                try { new TcpClient("127.0.0.1", port).Close(); return true; }
+                catch (SocketException) { return false; }
+            }));
             DndApp.PointGraphAt("http://127.0.0.1:" + port);
 
             using (MsGraphAPI graph = new MsGraphAPI())
