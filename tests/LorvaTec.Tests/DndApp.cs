@@ -161,6 +161,9 @@ namespace LorvaTec.Tests
             if (gateway != null)
                 AppDomain.Unload(gateway);
             Directory.Delete(Devices, true);
+            // Leaves the registry as the app's first start writes it.
+            DndRegisterMgr.AddRegistryKey("DndMode", "0");
+            DndRegisterMgr.AddRegistryKey("DefaultColor", "GreenLedOn");
         }
     }
 }
