@@ -35,7 +35,10 @@ namespace LorvaTec.Tests
             Assert.Null(EmguCVUtil.FindTemplate(canvas, Template(Properties.Resources.hcphone_01)));
         }
 
-        /// <summary>A window titled as the Teams client's, showing one picture at a time.</summary>
+        /// <summary>
+        /// A window titled as the Teams client's, showing one picture at a time; wider than 1000,
+        /// which only a window that tall keeps from being searched.
+        /// </summary>
         class TeamsWindow : Form
         {
             public volatile Image Shown;
@@ -44,8 +47,8 @@ namespace LorvaTec.Tests
             {
                 Text = "Microsoft Teams";
                 StartPosition = FormStartPosition.Manual;
-                Location = new Point(500, 300);
-                ClientSize = new Size(200, 120);
+                Location = new Point(100, 500);
+                ClientSize = new Size(1010, 60);
                 BackColor = Color.White;
             }
 
@@ -58,7 +61,7 @@ namespace LorvaTec.Tests
             protected override void OnPaint(PaintEventArgs e)
             {
                 if (Shown != null)
-                    e.Graphics.DrawImageUnscaled(Shown, 40, 30);
+                    e.Graphics.DrawImageUnscaled(Shown, 40, 12);
             }
         }
 
