@@ -25,6 +25,8 @@ namespace DrasaVo
                 // Broadcast so the running copy can bring its window forward; PostMessage does not
                 // wait for a reply.
                 WindowMethods.PostMessage((IntPtr)WindowMethods.HWND_BROADCAST, WindowMethods.WM_SHOWME, IntPtr.Zero, IntPtr.Zero);
+                // This copy does not own the mutex, so OnExit must not release it.
+                mutex = null;
                 Shutdown();
                 return;
             }
