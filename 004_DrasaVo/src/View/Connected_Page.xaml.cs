@@ -246,7 +246,7 @@ namespace DrasaVo.View
 
             // A disabled device shows the mask over its item.
             uc.disablemask.Visibility = dm.Enable ? Visibility.Hidden : Visibility.Visible;
-            uc.Conn_DeviceModel.Content = new BitmapImage(new Uri(displayItem.ImagePath, UriKind.Relative));
+            uc.DeviceImage.Source = new BitmapImage(new Uri(displayItem.ImagePath, UriKind.Relative));
             uc.DeviceName.Text = dm.DeviceName;
             uc.DeviceData.Text = displayItem.Data;
             uc.SKU.Text = displayItem.Sku;
