@@ -126,6 +126,11 @@ namespace DrasaVo.View
             sendCommand(json);
         }
 
+        private void nextBtn_Click(object sender, RoutedEventArgs e)
+        {
+            MainWindow.mainwindow.frame1.Content = Dnd_settings_Page02.dndsettingpage02;
+        }
+
         
 
         private void btnCallReset_Click(object sender, RoutedEventArgs e)
