@@ -201,8 +201,8 @@ namespace BTUPDATERJALNEVIK
         }
 
         /// <summary>
-        /// Closes the HID handle. A removal during an upgrade counts as a failure and exits the
-        /// app.
+        /// Closes the HID handle. A removal or DFU error during an upgrade counts as a failure and
+        /// exits the app.
         /// </summary>
         private void Usb_DeviceRemoved()
         {
@@ -252,6 +252,12 @@ namespace BTUPDATERJALNEVIK
 
                 lastresult = HidDfu.hidDfuGetResult();
                 Console.WriteLine($"Result={lastresult.ToString()}");
+                // A DFU error ends the upgrade as a failure, as a removal does.
+                if (lastresult != 0)
+                {
+                    Usb_DeviceRemoved();
+                    return;
+                }
                 // Kept to tell a real finish from a jump straight to 100.
                 var lastprogress = progressBar1.Value;
                 // ProgressBar.Value throws outside 0 to 100, so the DFU progress has to stay in
@@ -260,6 +266,9 @@ namespace BTUPDATERJALNEVIK
                 Console.WriteLine($"Progress={progressBar1.Value}");
                 if (progressBar1.Value == 100)
                 {
+                    // The timer stops before the result box, so no tick runs while it is open.
+                    Mytimer_Tick.Stop();
+                    isUpgrading = false;
                     // Reaching 100 straight from 0 is taken as no real transfer, so the user is
                     // asked to power-cycle the headset instead of being told it succeeded.
                     if (lastprogress == 0)
@@ -293,7 +302,9 @@ namespace BTUPDATERJALNEVIK
                     return;
                 }
                 Console.WriteLine($"DFU Mode USB Added");
-                // Usb_DeviceRemoved only closes a non-null device.
+                // The handle that Load opened is closed here; Usb_DeviceRemoved only closes a
+                // non-null device.
+                device?.close();
                 device = null;
                 isUpgrading = false;
 
@@ -309,6 +320,7 @@ namespace BTUPDATERJALNEVIK
                 // Anything but result 0 on interface 1 aborts before flashing starts.
                 if ((result != 0) || (interfaceNumber != 1))
                 {
+                    Mytimer_Tick.Stop();
                     MessageBox.Show("Update is failure. Try later.");
                     WriteStatus("close");
                     System.Windows.Forms.Application.Exit();
@@ -318,6 +330,11 @@ namespace BTUPDATERJALNEVIK
                 Console.WriteLine($"Start Upgrade={result}");
                 // From the next tick on, the timer tracks progress instead of polling.
                 isUpgrading = true;
+                // An upgrade that does not start fails the same way.
+                if (result != 0)
+                {
+                    Usb_DeviceRemoved();
+                }
             }
         }
 

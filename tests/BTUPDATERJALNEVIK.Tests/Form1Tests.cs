@@ -146,6 +146,15 @@ namespace BTUPDATERJALNEVIK.Tests
         }
 
         [Fact]
+        public void MissingImageFailsTheUpgrade()
+        {
+            Device("bt500d", BT500D);
+            Run();
+            Assert.Equal(new[] { "Update is failure. Try later." }, messages);
+            Assert.Equal("close", File.ReadAllText(status).Trim());
+        }
+
+        [Fact]
         public void StraightFromZeroToHundredAsksForAPowerCycle()
         {
             Device("bt500d", BT500D);
