@@ -308,10 +308,11 @@ namespace DrasaVo
         {
             // Each entry is stamped with milliseconds and ends with "\n".
             string logEntry = $"[{DateTime.Now:HH:mm:ss.fff}] {message}\n";
-            debugLog.Append(logEntry);
             
+            // The buffer is changed on the UI thread only, where Clear and Save read it.
             Dispatcher.Invoke(() =>
             {
+                debugLog.Append(logEntry);
                 DebugLogTextBox.AppendText(logEntry);
                 DebugLogTextBox.ScrollToEnd();
             });

@@ -21,17 +21,20 @@ namespace DrasaVo
             DeviceData.Text = msg;
         }
 
+        private int overlayShown;
+
         public void ShowOverlayMessage(string message)
         {
             OverlayMessageText.Text = message;
             OverlayMessagePanel.Visibility = System.Windows.Visibility.Visible;
-            // Each call starts its own three-second timer, so a timer from an earlier call can
-            // hide a newer message early.
+            // Each call starts its own three-second timer; only the latest call's timer hides
+            // the panel, so a newer message stays its full three seconds.
+            int shown = ++overlayShown;
             Task.Delay(3000).ContinueWith(_ =>
             {
                 // The continuation runs on a thread-pool thread, and the panel may only be changed
                 // on the UI thread.
-                Application.Current.Dispatcher.Invoke(() => HideOverlayMessage());
+                Application.Current.Dispatcher.Invoke(() => { if (shown == overlayShown) HideOverlayMessage(); });
             });
         }
 
