@@ -163,6 +163,24 @@ namespace LorvaTec.Tests
                     }).ToArray();
                 });
                 Assert.Equal(new[] { "Idle:35", "Idle:34", "Active:", "Active:", "Idle:41", "Active:", "Incoming:" }, steps);
+
+                // Graph's Unknown leaves a running local client alone; once the local client is
+                // gone, a call that ends takes the LED back to Graph's presence.
+                OfficeIMClient local = new OfficeIMClient();
+                local.Start();
+                string after = app.OnUi(form =>
+                {
+                    DndApp.SetField(form, "officeIMClient", local);
+                    DndApp.Call(form, "SERVER_PresenceEvent", form, "Unknown");
+                    bool kept = DndApp.Field<OfficeIMClient>(form, "officeIMClient") == local && local.isRunning;
+                    local.Stop();
+                    DndApp.SetField(form, "officeIMClient", null);
+                    DndApp.Field<MsGraphApiTest.MsGraphAPI>(form, "msGraphAPI").currentActivity = "Busy";
+                    int before = app.Writes("dongle").Length;
+                    DndApp.Call(form, "MsTeamsService_CallStateChanged", form, FormMain.CallState.Idle);
+                    return kept + ":" + string.Join(",", app.Writes("dongle").Skip(before));
+                });
+                Assert.Equal("True:35", after);
             }
         }
 

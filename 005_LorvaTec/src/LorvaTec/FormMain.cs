@@ -269,7 +269,7 @@ namespace LorvaTec
             }
 
             mDevices = HIDDevice.getConnectedDevices();
-            writeLog("Connected HID Devices: " + mDevices.Length.ToString());
+            writeLog("Connected HID Devices: " + (mDevices?.Length ?? 0).ToString());
 
             if (mDevices == null || mDevices.Length == 0)
             {
@@ -676,7 +676,13 @@ namespace LorvaTec
 
         private void MsTeamsService_ScreenCaptureEvent(object sender, Bitmap bitmap)
         {
+            // The capture it replaces is released on the UI thread, after any paint that uses it.
+            Image previous = pictureBox1.Image;
             pictureBox1.Image = bitmap;
+            if (previous != null)
+            {
+                BeginInvoke(new Action(previous.Dispose));
+            }
         }
 
         private void MsGraphAPI_UserInfoChanged(object sender, string newUserInfo)
@@ -721,11 +727,13 @@ namespace LorvaTec
             {
                 if (officeIMClient.isRunning)
                 {   //Unknown   Method Graph 
-                    if (Activity.Equals("Unknown"))
+                    // Graph's Unknown hands over to Graph only when the local client has lost the
+                    // presence too; a local client that still reports one keeps running.
+                    if (Activity.Equals("Unknown") && officeIMClient.currentActivity.Equals("Unknown"))
                     {
                         //DLL  
                         officeIMClient.Stop();
-                        officeIMClient.PresenceEvent -= new OfficeIMClient.PresenceEventHandler(SERVER_PresenceEvent);
+                        officeIMClient.PresenceEvent -= new OfficeIMClient.PresenceEventHandler(DLL_PresenceEvent);
                         officeIMClient.WriteLogEvent -= new OfficeIMClient.WriteLogEventHandler(MsTeamsService_WriteMsgLog);
                         officeIMClient = null;
 
@@ -1221,10 +1229,10 @@ namespace LorvaTec
         private void setCurrentAvailabilityByLocalDll()
         {
             string currentActivity = "";
-            // The local client's presence is preferred while it runs, and Graph is used otherwise.
-            // Only the strings below produce a command; Available and any other value leave the
-            // LED unchanged.
-            if (officeIMClient.isRunning)
+            // The local client's presence is preferred while it runs, and Graph is used otherwise,
+            // also once the local client has been dropped for Graph. Only the strings below
+            // produce a command; Available and any other value leave the LED unchanged.
+            if (officeIMClient != null && officeIMClient.isRunning)
             {
                 currentActivity = officeIMClient.currentActivity;
             }
