@@ -65,8 +65,8 @@ namespace LorvaTec
 
         public MsTeamsService()
         {
-            // AutoReset with a thread-pool Elapsed means a tick slower than 2 s can overlap the
-            // next one. Event handlers run off the UI thread.
+            // AutoReset with a thread-pool Elapsed: a tick slower than 2 s makes OnStateCheck skip
+            // the next one. Event handlers run off the UI thread.
             _stateCheckTimer = new System.Timers.Timer(2000) { AutoReset = true };
             _stateCheckTimer.Elapsed += OnStateCheck;
         }
@@ -103,28 +103,40 @@ namespace LorvaTec
         /// </summary>
         private void OnStateCheck(object source, ElapsedEventArgs e)
         {
-            if (MsTeamsState != MsTeamsState.Running)
+            // A tick that comes while the previous one still runs is skipped.
+            if (!Monitor.TryEnter(_callStateQueue))
             {
-                // Resetting here raises no event and leaves _previousCallState unchanged, so any
-                // difference is reported on a later tick once the client is running again.
-                _callStateQueue.Clear();
-                CallState = CallState.Idle;
                 return;
             }
-            // The queue records the state from before this tick's search. It feeds only the log.
-            UpdateCallStateQueue();
-            LogCallStateQueue();
-
-
-
-            int result = SearchWindow();
-
-            ProcessCallState(result);
-
-            if (CallState != _previousCallState)
+            try
             {
-                OnCallStateChanged(CallState);
-                _previousCallState = CallState;
+                if (MsTeamsState != MsTeamsState.Running)
+                {
+                    // Resetting here raises no event and leaves _previousCallState unchanged, so any
+                    // difference is reported on a later tick once the client is running again.
+                    _callStateQueue.Clear();
+                    CallState = CallState.Idle;
+                    return;
+                }
+                // The queue records the state from before this tick's search. It feeds only the log.
+                UpdateCallStateQueue();
+                LogCallStateQueue();
+
+
+
+                int result = SearchWindow();
+
+                ProcessCallState(result);
+
+                if (CallState != _previousCallState)
+                {
+                    OnCallStateChanged(CallState);
+                    _previousCallState = CallState;
+                }
+            }
+            finally
+            {
+                Monitor.Exit(_callStateQueue);
             }
         }
 
@@ -259,7 +271,7 @@ namespace LorvaTec
 
         private int FindWindowByCV(Bitmap source)
         {
-            Bitmap template = new Bitmap(1, 1);
+            Bitmap template;
 
             // Check each type of window: incoming, chat, and hcphone
             bool isMatch;
@@ -270,6 +282,7 @@ namespace LorvaTec
                 template = new Bitmap(memoryStream);
             }
             isMatch = EmguCVUtil.FindTemplate(source, template, 0.9).HasValue;
+            template.Dispose();
             if (isMatch) return 1;  // incoming window
 
             using (MemoryStream memoryStream = new MemoryStream(Resources.chat_125))
@@ -277,6 +290,7 @@ namespace LorvaTec
                 template = new Bitmap(memoryStream);
             }
             isMatch = EmguCVUtil.FindTemplate(source, template, 0.9).HasValue;
+            template.Dispose();
             if (isMatch) return 2;  // chat window
 
             using (MemoryStream memoryStream = new MemoryStream(Resources.hcphone_01))
@@ -284,6 +298,7 @@ namespace LorvaTec
                 template = new Bitmap(memoryStream);
             }
             isMatch = EmguCVUtil.FindTemplate(source, template, 0.9).HasValue;
+            template.Dispose();
             if (isMatch) return 1;  // incoming window (alternative check)
 
             return 0;  // no match found
@@ -380,9 +395,10 @@ namespace LorvaTec
             }
 
             // The part between "MSTeams_" and the next '_' is taken, for example
-            // "...\MSTeams_1.2.3_x64\ms-teams.exe" gives "1.2.3". Without "MSTeams_", indexing [1]
-            // throws IndexOutOfRangeException.
-            return versionInfo.Split(new[] { "MSTeams_" }, StringSplitOptions.None)[1].Split('_')[0];
+            // "...\MSTeams_1.2.3_x64\ms-teams.exe" gives "1.2.3". Without "MSTeams_" the version is
+            // an empty string.
+            string[] versionParts = versionInfo.Split(new[] { "MSTeams_" }, StringSplitOptions.None);
+            return versionParts.Length > 1 ? versionParts[1].Split('_')[0] : string.Empty;
         }
 
     }

@@ -23,6 +23,7 @@ namespace LorvaTec.Common
                 double[] minValues, maxValues;
                 Point[] minLocations, maxLocations;
                 r.MinMax(out minValues, out maxValues, out minLocations, out maxLocations);
+                r.Dispose();
 
                 // CcoeffNormed scores run from -1 to 1, and a higher score means a closer match. A
                 // score equal to threshold is rejected.
