@@ -31,7 +31,7 @@ namespace DrasaVo
         /// Mirrors every line written to DebugLogTextBox. Save writes this buffer, not the text
         /// box.
         /// </summary>
-        private System.Text.StringBuilder debugLog = new System.Text.StringBuilder();
+        private StringBuilder debugLog = new StringBuilder();
         
         private void InitializeDebugWindow()
         {
@@ -136,7 +136,7 @@ namespace DrasaVo
             {
                 // Both states show the same text, so only the colour tells connected from not
                 // connected.
-                StatusText.Text = isConnected ? "● " + message : "● " + message;
+                StatusText.Text = "● " + message;
                 StatusText.Foreground = isConnected ? System.Windows.Media.Brushes.Green : System.Windows.Media.Brushes.Red;
                 LastUpdateText.Text = $"Last update: {DateTime.Now:HH:mm:ss}";
             });

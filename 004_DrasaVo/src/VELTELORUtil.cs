@@ -14,12 +14,12 @@ namespace DrasaVo
         /// in a longer key must come after that longer key in arrDisplayItems, or the longer key's
         /// row is never chosen.
         /// </summary>
-        public static VELTELORHeadsetDisplayItem getDispIayItems(string devicename)
+        public static VELTELORHeadsetDisplayItem getDisplayItems(string devicename)
         {
             VELTELORHeadsetDisplayItem velteLorHeadsetDisplayItem = new VELTELORHeadsetDisplayItem();
-            string str00 = "";
-            string str01 = "";
-            string str02 = "";
+            string imagePath = "";
+            string data = "";
+            string sku = "";
 
             // Length counts every cell of the 2-D array, so dividing by the 4 columns gives the
             // row count: 38 rows × 4 = 152 cells, 152 / 4 = 38.
@@ -29,23 +29,23 @@ namespace DrasaVo
                 // Contains is an ordinal, case-sensitive match. A null devicename throws here.
                 if (devicename.Contains(tmpItem) == true)
                 {
-                    str00 = arrDisplayItems[n, 1];
-                    str01 = arrDisplayItems[n, 2];
-                    str02 = arrDisplayItems[n, 3];
+                    imagePath = arrDisplayItems[n, 1];
+                    data = arrDisplayItems[n, 2];
+                    sku = arrDisplayItems[n, 3];
                     break;
                 }
             }
 
             // If no row matches, the placeholder image is used and Data and Sku stay empty
             // strings, never null.
-            if (str00.Length == 0)
+            if (imagePath.Length == 0)
             {
-                str00 = "/Resources/Device/No_Image.png";
+                imagePath = "/Resources/Device/No_Image.png";
             }
 
-            velteLorHeadsetDisplayItem.ImagePath = str00;
-            velteLorHeadsetDisplayItem.Data = str01;
-            velteLorHeadsetDisplayItem.Sku = str02;
+            velteLorHeadsetDisplayItem.ImagePath = imagePath;
+            velteLorHeadsetDisplayItem.Data = data;
+            velteLorHeadsetDisplayItem.Sku = sku;
 
 
             return velteLorHeadsetDisplayItem;

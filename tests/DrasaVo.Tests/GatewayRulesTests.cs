@@ -12,15 +12,15 @@ namespace DrasaVo.Tests
         [Fact]
         public void DisplayItemsComeFromTheFirstKeyInTheName()
         {
-            VELTELORHeadsetDisplayItem headset = VELTELORUtil.getDispIayItems("VELTELOR BT-500D Headset");
+            VELTELORHeadsetDisplayItem headset = VELTELORUtil.getDisplayItems("VELTELOR BT-500D Headset");
             Assert.Equal("/Resources/Device/BT500D.png", headset.ImagePath);
             Assert.Equal("575-342-001", headset.Sku);
 
-            Assert.Equal("/Resources/Device/VELTELOR-611-IB.png", VELTELORUtil.getDispIayItems("BL-053C+P").ImagePath);
-            Assert.Equal("/Resources/Device/BL-053.png", VELTELORUtil.getDispIayItems("BL-053").ImagePath);
-            Assert.Equal("/Resources/Device/BL-055.png", VELTELORUtil.getDispIayItems("BL-055").ImagePath);
+            Assert.Equal("/Resources/Device/VELTELOR-611-IB.png", VELTELORUtil.getDisplayItems("BL-053C+P").ImagePath);
+            Assert.Equal("/Resources/Device/BL-053.png", VELTELORUtil.getDisplayItems("BL-053").ImagePath);
+            Assert.Equal("/Resources/Device/BL-055.png", VELTELORUtil.getDisplayItems("BL-055").ImagePath);
 
-            VELTELORHeadsetDisplayItem unknown = VELTELORUtil.getDispIayItems("Some Mouse");
+            VELTELORHeadsetDisplayItem unknown = VELTELORUtil.getDisplayItems("Some Mouse");
             Assert.Equal("/Resources/Device/No_Image.png", unknown.ImagePath);
             Assert.Equal("", unknown.Data);
             Assert.Equal("", unknown.Sku);

@@ -112,8 +112,8 @@ namespace DrasaVo.View
 
         private void ArrangeDeviceItems(int deviceCount)
         {
-            Thickness margin0 = new Thickness(10, 0, 0, 0);
-            Thickness margin3 = new Thickness(100, 0, 0, 0);
+            Thickness narrowMargin = new Thickness(10, 0, 0, 0);
+            Thickness wideMargin = new Thickness(100, 0, 0, 0);
 
             switch (deviceCount)
             {
@@ -124,14 +124,14 @@ namespace DrasaVo.View
                 case 2:
                     rectpadding.Visibility = Visibility.Visible;
                     // The wide margin is used only when exactly two items share a row.
-                    _ucDevices[1].Margin = margin3;
+                    _ucDevices[1].Margin = wideMargin;
                     row1.Children.Add(_ucDevices[0]);
                     row1.Children.Add(_ucDevices[1]);
                     break;
                 case 3:
                     rectpadding.Visibility = Visibility.Visible;
-                    _ucDevices[1].Margin = margin0;
-                    _ucDevices[2].Margin = margin0;
+                    _ucDevices[1].Margin = narrowMargin;
+                    _ucDevices[2].Margin = narrowMargin;
                     row1.Children.Add(_ucDevices[0]);
                     row1.Children.Add(_ucDevices[1]);
                     row1.Children.Add(_ucDevices[2]);
@@ -139,8 +139,8 @@ namespace DrasaVo.View
                 case 4:
                     // The top padding is shown only while every item fits in row1.
                     rectpadding.Visibility = Visibility.Hidden;
-                    _ucDevices[1].Margin = margin0;
-                    _ucDevices[2].Margin = margin0;
+                    _ucDevices[1].Margin = narrowMargin;
+                    _ucDevices[2].Margin = narrowMargin;
                     row1.Children.Add(_ucDevices[0]);
                     row1.Children.Add(_ucDevices[1]);
                     row1.Children.Add(_ucDevices[2]);
@@ -148,9 +148,9 @@ namespace DrasaVo.View
                     break;
                 case 5:
                     rectpadding.Visibility = Visibility.Hidden;
-                    _ucDevices[1].Margin = margin0;
-                    _ucDevices[2].Margin = margin0;
-                    _ucDevices[4].Margin = margin0;
+                    _ucDevices[1].Margin = narrowMargin;
+                    _ucDevices[2].Margin = narrowMargin;
+                    _ucDevices[4].Margin = narrowMargin;
                     row1.Children.Add(_ucDevices[0]);
                     row1.Children.Add(_ucDevices[1]);
                     row1.Children.Add(_ucDevices[2]);
@@ -159,10 +159,10 @@ namespace DrasaVo.View
                     break;
                 case 6:
                     rectpadding.Visibility = Visibility.Hidden;
-                    _ucDevices[1].Margin = margin0;
-                    _ucDevices[2].Margin = margin0;
-                    _ucDevices[4].Margin = margin0;
-                    _ucDevices[5].Margin = margin0;
+                    _ucDevices[1].Margin = narrowMargin;
+                    _ucDevices[2].Margin = narrowMargin;
+                    _ucDevices[4].Margin = narrowMargin;
+                    _ucDevices[5].Margin = narrowMargin;
                     row1.Children.Add(_ucDevices[0]);
                     row1.Children.Add(_ucDevices[1]);
                     row1.Children.Add(_ucDevices[2]);
@@ -189,7 +189,7 @@ namespace DrasaVo.View
                 return;
             }
 
-            VELTELORHeadsetDisplayItem displayItem = VELTELORUtil.getDispIayItems(deviceModel.DeviceName);
+            VELTELORHeadsetDisplayItem displayItem = VELTELORUtil.getDisplayItems(deviceModel.DeviceName);
             JObject json = new JObject
             {
                 ["cmd"] = "go_page",
@@ -241,7 +241,7 @@ namespace DrasaVo.View
                 return;
             }
 
-            VELTELORHeadsetDisplayItem displayItem = VELTELORUtil.getDispIayItems(dm.DeviceName);
+            VELTELORHeadsetDisplayItem displayItem = VELTELORUtil.getDisplayItems(dm.DeviceName);
             UcDeviceItem uc = _ucDevices[index];
 
             // A disabled device shows the mask over its item.
