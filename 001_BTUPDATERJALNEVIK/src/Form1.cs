@@ -23,7 +23,7 @@ namespace BTUPDATERJALNEVIK
                 this.BeginInvoke(new updateGUIDele(this.updateGUI), new object[] { devicename, deviceversion });
                 return;
             }
-            if ((devicename.Length == 0))
+            if (devicename.Length == 0)
             {
                 lbDeviceName.Text = "No Device is connected";
                 pbDeviceModel.Image = Resources.NOUSB;
@@ -48,7 +48,7 @@ namespace BTUPDATERJALNEVIK
             const int WM_DEVICECHANGE = 0x219;
             const int DBT_DEVICEARRIVAL = 0x8000;
             const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
-            if (m.Msg == WM_DEVICECHANGE) //WM_DEVICECHANGE
+            if (m.Msg == WM_DEVICECHANGE)
             {
                 int w = (int)m.WParam;
 
@@ -60,34 +60,34 @@ namespace BTUPDATERJALNEVIK
                         // ends the update as a failure.
                         if ((isUpgrading == true) && (progressBar1.Value == 95))
                         {
-                            Console.WriteLine($"Firmware is Updating. No Need Further Processing");
+                            Console.WriteLine("Firmware is Updating. No Need Further Processing");
                         }
                         else if ((isAddedCalled == false) && (devices.Length != 0))
                         {
                             isAddedCalled = true;
                             Thread.Sleep(1000);
-                            Console.WriteLine($"DbtDeviceremovecomplete isAddedCalled");
+                            Console.WriteLine("DbtDeviceremovecomplete isAddedCalled");
 
                             // The flag clears after 500 ms on a background thread, so repeat
                             // notifications inside that window are dropped.
-                            Thread th = (new System.Threading.Thread(() =>
+                            Thread th = new Thread(() =>
                             {
-                                System.Threading.Thread.CurrentThread.IsBackground = true;
+                                Thread.CurrentThread.IsBackground = true;
                                 Thread.Sleep(500);
                                 isAddedCalled = false;
-                            }));
+                            });
                             th.Start();
                         }
                         break;
                     case DBT_DEVICEREMOVECOMPLETE:
                         if ((isUpgrading == true) && (progressBar1.Value == 95))
                         {
-                            Console.WriteLine($"Firmware is Updating. Please Wait");
+                            Console.WriteLine("Firmware is Updating. Please Wait");
                         }
                         else if ((isRemovedCalled == false) && (devices.Length != 0))
                         {
                             isRemovedCalled = true;
-                            Console.WriteLine($"DbtDeviceremovecomplete isRemovedCalled");
+                            Console.WriteLine("DbtDeviceremovecomplete isRemovedCalled");
 
                             Usb_DeviceRemoved();
 
@@ -157,7 +157,7 @@ namespace BTUPDATERJALNEVIK
             if ((deviceVID == UInt16.MaxValue) || (devicePID == UInt16.MaxValue))
             {
                 Mytimer_Tick.Stop();
-                Console.WriteLine($"xxxxxxxxxxxxxxxxx NO Device!!!");
+                Console.WriteLine("xxxxxxxxxxxxxxxxx NO Device!!!");
                 MessageBox.Show("No Device. Try later.");
                 WriteStatus("close");
                 System.Windows.Forms.Application.Exit();
@@ -192,7 +192,7 @@ namespace BTUPDATERJALNEVIK
             }
             Console.WriteLine($"Binary Filename : {binFilename}");
 
-            Console.WriteLine($"Enter DFU Mode");
+            Console.WriteLine("Enter DFU Mode");
             // The designer enables the timer, so polling already runs once Load returns.
             if (Mytimer_Tick.Enabled == true)
             {
@@ -248,10 +248,8 @@ namespace BTUPDATERJALNEVIK
         {
             if (isUpgrading == true)
             {
-                int lastresult = 0;
-
-                lastresult = HidDfu.hidDfuGetResult();
-                Console.WriteLine($"Result={lastresult.ToString()}");
+                int lastresult = HidDfu.hidDfuGetResult();
+                Console.WriteLine($"Result={lastresult}");
                 // A DFU error ends the upgrade as a failure, as a removal does.
                 if (lastresult != 0)
                 {
@@ -301,7 +299,7 @@ namespace BTUPDATERJALNEVIK
                 {
                     return;
                 }
-                Console.WriteLine($"DFU Mode USB Added");
+                Console.WriteLine("DFU Mode USB Added");
                 // The handle that Load opened is closed here; Usb_DeviceRemoved only closes a
                 // non-null device.
                 device?.close();
@@ -313,9 +311,8 @@ namespace BTUPDATERJALNEVIK
                 // Notifications are registered again for the interface class found in this scan.
                 UsbNotification.RegisterUsbDeviceNotification(this.Handle, devices[0].InterfaceClassGuid);
 
-                int result = 0;
-                UInt16 interfaceNumber = 0;
-                result = HidDfu.hidDfuConnect(deviceVID, devicePID, 1, 0xFF00, out interfaceNumber);
+                UInt16 interfaceNumber;
+                int result = HidDfu.hidDfuConnect(deviceVID, devicePID, 1, 0xFF00, out interfaceNumber);
                 Console.WriteLine($"Device Connect {result} {interfaceNumber}");
                 // Anything but result 0 on interface 1 aborts before flashing starts.
                 if ((result != 0) || (interfaceNumber != 1))
