@@ -185,7 +185,7 @@ namespace LorvaTec
             // Only 1 (incoming) leaves Idle. 3 (chat) and 0 keep it Idle.
             if (searchWindowResult == 1)
             {
-                WriteLog($"Going to Incoming call state");
+                WriteLog("Going to Incoming call state");
                 CallState = CallState.Incoming;
             }
         }
@@ -205,7 +205,7 @@ namespace LorvaTec
                     if (_incomingCallWindows.Count > 0)
                     {
                         _incomingCallWindows.RemoveAt(_incomingCallWindows.Count - 1);
-                        WriteLog($"Incoming call window removed from list");
+                        WriteLog("Incoming call window removed from list");
                     }
                     CallState = CallState.Ended;
                 }
@@ -308,14 +308,13 @@ namespace LorvaTec
 
         private int SearchWindow()
         {
-            int result = 0;
             // The first window that matches ends the scan. Dictionary order decides which window
             // is checked first.
-            Dictionary<IntPtr, string> handleDiction = WindowHandleHelper.GetOpenWindowHandleDictionary("Microsoft Teams");
-            foreach (var dictionItem in handleDiction)
+            Dictionary<IntPtr, string> handleDictionary = WindowHandleHelper.GetOpenWindowHandleDictionary("Microsoft Teams");
+            foreach (var handleItem in handleDictionary)
             {
-                var windowHandle = dictionItem.Key;
-                var windowTitle = dictionItem.Value;
+                var windowHandle = handleItem.Key;
+                var windowTitle = handleItem.Value;
 
                 // Titles containing '|' are never captured. The loop always continues past them
                 // whatever the reserved-word check finds.
@@ -345,10 +344,10 @@ namespace LorvaTec
                     break;
                 }
 
-                Bitmap theScreeshot = WindowHandleHelper.ScreenCaptureBitmap(windowRect);
-                OnScreenCapture(theScreeshot);
+                Bitmap screenshot = WindowHandleHelper.ScreenCaptureBitmap(windowRect);
+                OnScreenCapture(screenshot);
 
-                int foundResult = FindWindowByCV(theScreeshot);
+                int foundResult = FindWindowByCV(screenshot);
 
 
                 switch (foundResult)
@@ -368,7 +367,7 @@ namespace LorvaTec
                 }
             }
 
-            return result;
+            return 0;
         }
 
         public string GetMsTeamsVersion()
