@@ -38,18 +38,18 @@ namespace LorvaTec
             Ended = 4,
         }
 
-        //MS Teams  
+        // The MS Teams process, as the IPC timer sees it
         public enum MsTeamsState
         {
-            NotRunning = 0,  // MS Teams  
-            Starting = 1,    // MS Teams  
-            Running = 2,     // MS Teams  
-            Stopping = 3     // MS Teams  
+            NotRunning = 0,
+            Starting = 1,
+            Running = 2,
+            Stopping = 3
         }
 
         #region Constants
 
-        // USB 
+        // USB
         private const ushort USB_VID_DRATEZO = 0x33CB;
         /// <summary>
         /// FindDndDevice matches these PIDs; a dongle is always chosen over a disc.
@@ -66,11 +66,11 @@ namespace LorvaTec
         private const int DBT_DEVICEARRIVAL = 0x8000;
         private const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
 
-        // MS Teams  
+        // MS Teams start detection
         private const int MSTEAMS_STARTING_COUNT_THRESHOLD = 3;
         private const int MSTEAMS_INITIALIZATION_DELAY_MS = 5000;
 
-        // IPC  
+        // IPC
         private const int IPC_POLLING_INTERVAL_SECONDS = 10;
 
         /// <summary>
@@ -420,7 +420,7 @@ namespace LorvaTec
         /// <returns>true if successful</returns>
         private bool InitializeDevice()
         {
-            //USB 
+            //USB
             DndInit(false);
 
             // DndInit has filled mDevices and mCurrentDnd. Either an empty HID list or no matching
@@ -450,7 +450,7 @@ namespace LorvaTec
         private bool InitializeIPC()
         {
             displayHelper = new DisplayHelper();
-            //DrasaVo  
+            //DrasaVo gateway
             if (!RemoteObject.CreateClient())
             {
                 writeLog("VELTELOR Gateway NOT Running");
@@ -465,7 +465,7 @@ namespace LorvaTec
                     VELTELOR_DND_RObject = new RemoteObject();
                     // The polling timer starts only after the remote object exists, so
                     // HandleIPCCommunication always has a gateway object on a normal tick.
-                    timerIPC.Start(); //IPC  
+                    timerIPC.Start();
                     writeLog("IPC Channel Creation Success & Check Value By Polling");
                     return true;
                 }
@@ -514,7 +514,7 @@ namespace LorvaTec
         private void InitializeUI()
         {
             // Hide exit button only in release mode (keep visible in debug)
-            btnExit.Visible = isDebug ? true : false;
+            btnExit.Visible = isDebug;
 
             if (!isDebug)
             {
@@ -592,9 +592,9 @@ namespace LorvaTec
         /// </summary>
         private void InitializeMsTeamsServicesAndMode()
         {
-            writeLog($"Init VELTELOR MS Teams Functions");
+            writeLog("Init VELTELOR MS Teams Functions");
             InitializeMsTeamsServices();
-            // OFF/ON   DEVICE 
+            // Manual mode: the default colour goes to the device
             if (mCurrentMode != MODE_MSTEAMS)
             {
                 // In manual mode the default colour is sent at load, before the MS Teams services
@@ -622,7 +622,7 @@ namespace LorvaTec
 
         private void SetFormPosition()
         {
-            Tuple<int, int> primaryortions = displayHelper.GetMainScreenResolution();
+            Tuple<int, int> primaryResolution = displayHelper.GetMainScreenResolution();
             DisplayHelper.TaskBarLocation taskBarPosition = displayHelper.GetTaskBarLocation();
 
 
@@ -634,8 +634,8 @@ namespace LorvaTec
             // The form is anchored to the bottom-right corner of the primary screen and then moved
             // off the taskbar. Example: with a 1920x1080 screen, a 150x150 form and a 40 px bottom
             // taskbar, X is 1920 - 150 = 1770 and Y is 1080 - 150 - 40 = 890.
-            int defaultX = primaryortions.Item1 - width;
-            int defaultY = primaryortions.Item2 - height;
+            int defaultX = primaryResolution.Item1 - width;
+            int defaultY = primaryResolution.Item2 - height;
 
             switch (taskBarPosition)
             {
@@ -695,7 +695,7 @@ namespace LorvaTec
             // The registry value is written before the gateway is signalled through Str.
             writeLog("MS Graph API User Info Saved to Registry: " + newUserInfo);
 
-            // Gateway 
+            // Gateway
             if (VELTELOR_DND_RObject != null)
             {
                 VELTELOR_DND_RObject.Str = "userinfo_changed";
@@ -706,32 +706,32 @@ namespace LorvaTec
         {
             if (mCurrentMode != MODE_MSTEAMS)
             {
-                writeLog($"Current Mode is not MS Teams");
+                writeLog("Current Mode is not MS Teams");
                 return;
             }
 
             if (mCurrentDnd == null)
             {
-                writeLog($"mCurrentDnd is null");
+                writeLog("mCurrentDnd is null");
                 return;
             }
             if (msTeamsState == MsTeamsState.NotRunning)
             {
-                writeLog($"MS Teams Not Running");
+                writeLog("MS Teams Not Running");
                 return;
             }
 
-            writeLog($"SERVER_PresenceEvent Activity :: " + Activity);
+            writeLog("SERVER_PresenceEvent Activity :: " + Activity);
 
             if (officeIMClient != null)
             {
                 if (officeIMClient.isRunning)
-                {   //Unknown   Method Graph 
+                {
                     // Graph's Unknown hands over to Graph only when the local client has lost the
                     // presence too; a local client that still reports one keeps running.
                     if (Activity.Equals("Unknown") && officeIMClient.currentActivity.Equals("Unknown"))
                     {
-                        //DLL  
+                        // Stop the local client
                         officeIMClient.Stop();
                         officeIMClient.PresenceEvent -= new OfficeIMClient.PresenceEventHandler(DLL_PresenceEvent);
                         officeIMClient.WriteLogEvent -= new OfficeIMClient.WriteLogEventHandler(MsTeamsService_WriteMsgLog);
@@ -872,33 +872,33 @@ namespace LorvaTec
         {
             if (mCurrentMode != MODE_MSTEAMS)
             {
-                writeLog($"Current Mode is not MS Teams");
+                writeLog("Current Mode is not MS Teams");
                 return;
             }
 
             if (mCurrentDnd == null)
             {
-                writeLog($"mCurrentDnd is null");
+                writeLog("mCurrentDnd is null");
                 return;
             }
             if (msTeamsState == MsTeamsState.NotRunning)
             {
-                writeLog($"MS Teams Not Running");
+                writeLog("MS Teams Not Running");
                 return;
             }
 
-            writeLog($"DLL_PresenceEvent Activity :: " + Activity);
+            writeLog("DLL_PresenceEvent Activity :: " + Activity);
 
             if (officeIMClient != null)
             {
                 if (officeIMClient.isRunning)
-                {   //Unknown   Method Graph 
+                {
                     // When the local client reports Unknown, presence is switched to the Graph
                     // source. The client is stopped, detached and set to null, and Graph is
                     // started. The event that triggered the switch drives no LED change.
                     if (Activity.Equals("Unknown"))
                     {
-                        //DLL  
+                        // Stop the local client
                         officeIMClient.Stop();
                         officeIMClient.PresenceEvent -= new OfficeIMClient.PresenceEventHandler(DLL_PresenceEvent);
                         officeIMClient.WriteLogEvent -= new OfficeIMClient.WriteLogEventHandler(MsTeamsService_WriteMsgLog);
@@ -1061,7 +1061,7 @@ namespace LorvaTec
 
             if (mCurrentDnd == null)
             {
-                writeLog($"mCurrentDnd is null");
+                writeLog("mCurrentDnd is null");
                 return;
             }
 
@@ -1098,7 +1098,7 @@ namespace LorvaTec
                 newCallStatedesc = "Cancel Call";
 
 
-                //   OFF   Presence  
+                // The LED shows the call has ended until the next presence change
                 mCurrentDnd.SetDNDCmd(21);
             }
 
@@ -1116,7 +1116,7 @@ namespace LorvaTec
 
             writeLog("Initializing MS Teams Services...");
 
-            // MS Teams   
+            // MS Teams window service
             msTeamsService = new MsTeamsService();
             msTeamsService.setCheckedDisplayLog(true);
             msTeamsService.CallStateChanged += MsTeamsService_CallStateChanged;
@@ -1129,14 +1129,14 @@ namespace LorvaTec
             officeIMClient.WriteLogEvent += new OfficeIMClient.WriteLogEventHandler(MsTeamsService_WriteMsgLog);
 
 
-            // MS Graph API  
+            // MS Graph API
             msGraphAPI = new MsGraphApiTest.MsGraphAPI();
             msGraphAPI.setCheckedDisplayLog(true);
             msGraphAPI.WriteMsgLog += MsTeamsService_WriteMsgLog;
             msGraphAPI.PresenceEvent += new MsGraphApiTest.MsGraphAPI.PresenceEventHandler(SERVER_PresenceEvent);
             msGraphAPI.UserInfoChanged += MsGraphAPI_UserInfoChanged;
 
-            // MS Teams     
+            // Start the MS Teams services
             Task.Delay(MSTEAMS_INITIALIZATION_DELAY_MS).ContinueWith(t =>
             {
                 // This runs on a thread-pool thread 5 s after load, not on the UI thread. The
@@ -1168,7 +1168,7 @@ namespace LorvaTec
         }
 
         /// <summary>
-        /// MS Teams    
+        /// Tells each service the current MS Teams state
         /// </summary>
         private void UpdateMsTeamsStateToServices()
         {
@@ -1189,7 +1189,7 @@ namespace LorvaTec
         }
 
         /// <summary>
-        /// MS Teams    
+        /// Stops the MS Teams services and detaches their handlers
         /// </summary>
         private void CleanupMsTeamsServices()
         {
@@ -1224,7 +1224,7 @@ namespace LorvaTec
         #endregion
 
         /// <summary>
-        ///  Presence   
+        /// Sets the LED from the current presence
         /// </summary>
         private void setCurrentAvailabilityByLocalDll()
         {
@@ -1283,10 +1283,10 @@ namespace LorvaTec
             if (CheckAndHandleRestart())
                 return;
 
-            //MS Teams    
+            //MS Teams process state
             UpdateMsTeamsProcessState();
 
-            // IPC   
+            // IPC messages
             HandleIPCCommunication();
         }
 
@@ -1303,11 +1303,11 @@ namespace LorvaTec
         }
 
         /// <summary>
-        /// MS Teams     
+        /// Tracks the MS Teams process
         /// </summary>
         private void UpdateMsTeamsProcessState()
         {
-            // MS Teams    
+            // Only MS Teams mode watches the process
             if (mCurrentMode != MODE_MSTEAMS)
             {
                 // Outside MS Teams mode the services are told NotRunning on every tick, whatever
@@ -1317,7 +1317,7 @@ namespace LorvaTec
                 return;
             }
 
-            // MS Teams  
+            // Is MS Teams running?
             if (System.Diagnostics.Process.GetProcessesByName("ms-teams").Length != 0)
             {
                 HandleMsTeamsRunning();
@@ -1329,7 +1329,7 @@ namespace LorvaTec
         }
 
         /// <summary>
-        /// MS Teams     
+        /// MS Teams is running: NotRunning, Starting, then Running
         /// </summary>
         private void HandleMsTeamsRunning()
         {
@@ -1352,25 +1352,25 @@ namespace LorvaTec
                 }
             }
 
-            // MS Teams     
+            // Tell the services the MS Teams state
             UpdateMsTeamsStateToServices();
 
-            // UserInfo  
+            // UserInfo check
             CheckUserInfoConsistency();
         }
 
         /// <summary>
-        /// MS Teams     
+        /// MS Teams is not running
         /// </summary>
         private void HandleMsTeamsNotRunning()
         {
             msTeamsState = MsTeamsState.NotRunning;
             writeLog("MS Teams Not Running");
 
-            // MS Teams     
+            // Tell the services the MS Teams state
             UpdateMsTeamsStateToServices();
 
-            // MS Teams    
+            // Switch the LED off
             if (mCurrentDnd != null)
             {
                 // In MS Teams mode the LED is switched off (37) on every tick while Teams is not
@@ -1380,7 +1380,7 @@ namespace LorvaTec
         }
 
         /// <summary>
-        /// UserInfo  
+        /// Compares the user info of the Graph and local clients
         /// </summary>
         private void CheckUserInfoConsistency()
         {
@@ -1395,7 +1395,7 @@ namespace LorvaTec
         }
 
         /// <summary>
-        /// IPC  
+        /// Handles the IPC messages from the gateway
         /// </summary>
         private void HandleIPCCommunication()
         {
@@ -1406,7 +1406,7 @@ namespace LorvaTec
                     return;
                 }
 
-                // IPC    
+                // A message from the gateway
                 if (VELTELOR_DND_RObject.MsgFromGateway.Length > 0)
                 {
                     // A gateway message is handled once and then cleared, so the next tick does
@@ -1416,7 +1416,7 @@ namespace LorvaTec
                     VELTELOR_DND_RObject.MsgFromGateway = "";
                 }
 
-                // 10    
+                // Every 10 s
                 UpdatePeriodicStatus();
             }
             catch (System.Exception ex)
@@ -1430,7 +1430,7 @@ namespace LorvaTec
         }
 
         /// <summary>
-        /// 10      
+        /// The status block that runs about every 10 s
         /// </summary>
         private void UpdatePeriodicStatus()
         {
@@ -1444,7 +1444,7 @@ namespace LorvaTec
                 {
                     JObject json = mCurrentDnd.getDndInfo();
 
-                    // userinfo   
+                    // userinfo from Graph, else from the local client
                     if (msGraphAPI != null && msGraphAPI.userinfo != "")
                     {
                         json["userinfo"] = msGraphAPI.userinfo;
@@ -1464,19 +1464,19 @@ namespace LorvaTec
         private void FormMain_MouseMove(object sender, MouseEventArgs e)
         {
             string version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            toolTip1.Show($"VELTELOR Dongle v{version}", this, e.Location); ;
+            toolTip1.Show($"VELTELOR Dongle v{version}", this, e.Location);
         }
 
 
         private void FormMain_FormClosing(object sender, FormClosingEventArgs e)
         {
 
-            // USB    
+            // USB notifications
             UsbNotification.UnregisterUsbDeviceNotification();
             SystemEvents.DisplaySettingsChanged -= OnDisplaySettingsChanged;
             NetworkChange.NetworkAvailabilityChanged -= OnNetworkAvailabilityChanged;
 
-            // DND   
+            // DND device
             if (mCurrentDnd != null)
             {
                 // USB notifications are unregistered first so no device change starts a rescan
@@ -1486,7 +1486,7 @@ namespace LorvaTec
             }
 
 
-            // Gateway   
+            // Gateway
             if (VELTELOR_DND_RObject != null)
             {
                 writeLog("FormMain_FormClosing");
@@ -1495,7 +1495,7 @@ namespace LorvaTec
             }
 
 
-            // MS Teams  
+            // MS Teams
 
 
 
@@ -1518,12 +1518,12 @@ namespace LorvaTec
         }
 
 
-        #region   
+        #region Gateway commands
 
 
 
         /// <summary>
-        /// VELTELOR Gateway RPC  
+        /// VELTELOR Gateway RPC command
         /// </summary>
         private void DrasaVoRPCCommand()
         {
@@ -1538,7 +1538,7 @@ namespace LorvaTec
             // runs, not even logout, while no device is present.
             string command = VELTELOR_DND_RObject.MsgFromGateway;
 
-            // LED     
+            // LED and other device commands
             if (_ipcCommandMap.TryGetValue(command, out byte ledCommand))
             {
                 mCurrentDnd.SetDNDCmd(ledCommand);
@@ -1554,7 +1554,7 @@ namespace LorvaTec
                 return;
             }
 
-            // MS Teams 
+            // MS Teams
             if (command.Equals("logout_teams_account"))
             {
                 HandleTeamsLogout();
@@ -1562,7 +1562,7 @@ namespace LorvaTec
         }
 
         /// <summary>
-        /// MS Teams   
+        /// Logs out of the MS Teams account
         /// </summary>
         private void HandleTeamsLogout()
         {
@@ -1637,7 +1637,7 @@ namespace LorvaTec
         {
             if (!isDebug)
             {
-                //  Form WindowState Minimized  
+                // Hide the form by minimizing it
                 if (this.WindowState != FormWindowState.Minimized)
                 {
                     writeLog("Form Window State Minimized");
@@ -1651,7 +1651,7 @@ namespace LorvaTec
                 writeLog("Form Window State Minimized");
             }
 
-            // OFF/ON   DEVICE 
+            // Manual mode: the default colour goes to the device
             if (mCurrentMode != MODE_MSTEAMS)
             {
                 // In manual mode the default colour is resent after the form hides, so the LED
@@ -1673,7 +1673,7 @@ namespace LorvaTec
         {
             if (mCurrentDnd == null)
             {
-                writeLog($"mCurrentDnd is null");
+                writeLog("mCurrentDnd is null");
                 return;
             }
 
@@ -1681,7 +1681,7 @@ namespace LorvaTec
             // unknown name only logs.
             writeLog("Set Default Color: " + color);
 
-            // LED     
+            // LED colour command
             if (_ipcCommandMap.TryGetValue(color, out byte colorCommand))
             {
                 mCurrentDnd.SetDNDCmd(colorCommand);
