@@ -85,7 +85,7 @@ namespace CYRITO
         /// </summary>
         public static bool CreateClient()
         {
-            string str = string.Format("ipc://{0}/{1}", VELTELOR_DND_CHANNEL, VELTELOR_DND_R_NAME);
+            string url = string.Format("ipc://{0}/{1}", VELTELOR_DND_CHANNEL, VELTELOR_DND_R_NAME);
             if (clientChannel == null)
             {
                 clientChannel = new IpcClientChannel();
@@ -93,11 +93,11 @@ namespace CYRITO
             }
             if (RemotingConfiguration.IsWellKnownClientType(typeof(RemoteObject)) == null)
             {
-                RemotingConfiguration.RegisterWellKnownClientType(typeof(RemoteObject), str);
+                RemotingConfiguration.RegisterWellKnownClientType(typeof(RemoteObject), url);
             }
             try
             {
-                return ((RemoteObject)Activator.GetObject(typeof(RemoteObject), str)).IsStarted;
+                return ((RemoteObject)Activator.GetObject(typeof(RemoteObject), url)).IsStarted;
             }
             catch (Exception e)
             {
